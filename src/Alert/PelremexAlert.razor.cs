@@ -26,7 +26,7 @@ public class PelremexAlert : ComponentBase
       bool flag;
       // Warning and Error get role "alert" so screen readers announce them at once. Other statuses
       // use the polite "status" role.
-      bool num = status == PelremexStatus.Warning || status == PelremexStatus.Error;
+      bool num = status == PelremexStatus.Warning || status == PelremexStatus.Danger;
       if (num)
       {
         flag = true;

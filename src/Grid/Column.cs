@@ -219,7 +219,7 @@ public class Column<TItem> : ComponentBase, IDisposable
     {
         var direction = Grid?.GetSortDirection(this) ?? SortDirection.None;
         // With no sort active the attribute is null, which Blazor leaves out of the markup.
-        string? ariaSort = direction == SortDirection.Ascending ? "ascending" : direction == SortDirection.Descending ? "descending" : null;
+        string? ariaSort = direction == SortDirection.Asc ? "ascending" : direction == SortDirection.Desc ? "descending" : null;
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", "title-cell-grid " + _resizeClass + " " + (Resizable ? "aui-col-resizable" : null) + " " + ClassHead);
         __builder.AddAttribute(2, "role", "columnheader");
@@ -238,11 +238,11 @@ public class Column<TItem> : ComponentBase, IDisposable
             __builder.AddAttribute(14, "title", Title);
             __builder.AddContent(16, Title);
             __builder.CloseElement();
-            if (direction == SortDirection.Ascending)
+            if (direction == SortDirection.Asc)
             {
                 __builder.AddMarkupContent(17, "<i class=\"pelremex-sort-alt-up\" aria-hidden=\"true\"></i>");
             }
-            else if (direction == SortDirection.Descending)
+            else if (direction == SortDirection.Desc)
             {
                 __builder.AddMarkupContent(18, "<i class=\"pelremex-sort-alt-down\" aria-hidden=\"true\"></i>");
             }

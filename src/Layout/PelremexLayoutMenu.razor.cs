@@ -1,6 +1,5 @@
 using Pelremex.Component.Basic.Modal;
 using Pelremex.Component.Basic.Toast;
-using Pelremex.Entities.Basic.Basic;
 using Pelremex.Entities.Basic.Style;
 using Pelremex.Entities.Basic.UI;
 using Pelremex.Entities.Basic.Static.Extensions;

@@ -31,12 +31,12 @@ namespace Pelremex.Component.Basic.Load
                 // The bare attribute is the scoped-CSS marker, so con-all-load styles from the
                 // component's stylesheet apply to this div.
                 builder.AddAttribute(2, "b-ueon3mh8vz");
-                builder.OpenComponent<LoadBase>(3);
+                builder.OpenComponent<LoadOverlay>(3);
                 builder.AddAttribute(4, "Special", Special);
                 builder.AddAttribute(5, "Icon", Icon);
                 builder.AddAttribute(6, "Status", Status);
                 builder.AddAttribute(7, "WidthAndHeightLoad", WidthAndHeightLoad);
-                // This overlay always passes IsPartial false, so LoadBase draws the full-area form
+                // This overlay always passes IsPartial false, so LoadOverlay draws the full-area form
                 // rather than a partial one.
                 builder.AddAttribute(8, "IsPartial", false);
                 builder.CloseComponent();

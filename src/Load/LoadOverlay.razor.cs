@@ -24,6 +24,8 @@ public class LoadOverlay : ComponentBase
     public bool IsPartial { get; set; } = true;
     [Parameter]
     public string ContainerClass { get; set; } = string.Empty;
+    [Parameter]
+    public bool Special { get; set; }
     private string Wh => $"{WidthAndHeightLoad}px";
     /// <summary>
     /// Half the box size, used to centre it. For example, 60 gives 30px, so the box sits at
@@ -42,7 +44,7 @@ public class LoadOverlay : ComponentBase
             return;
 
         builder.OpenElement(0, "div");
-        builder.AddAttribute(1, "class", ContainerClass);
+        builder.AddAttribute(1, "class", Special ? ContainerClass + " special" : ContainerClass);
 
         builder.OpenElement(2, "div");
         builder.AddAttribute(3, "id", "loader");

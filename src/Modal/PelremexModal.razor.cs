@@ -18,7 +18,7 @@ public class PelremexModal : ComponentBase
     public bool ShowButtonClose { get; set; } = true;
 
     [Parameter]
-    public PelremexWidth Width { get; set; } = PelremexWidth.md;
+    public PelremexWidth Width { get; set; } = PelremexWidth.Medium;
 
     [Parameter]
     public bool Draggable { get; set; } = true;

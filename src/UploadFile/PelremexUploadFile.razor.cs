@@ -50,7 +50,7 @@ public class PelremexUploadFile : ComponentBase
       __builder.AddComponentParameter(10, "TextClose", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextClose));
       __builder.AddAttribute(11, "ChildContent", (RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
       {
-        __builder2.OpenComponent<PartialLoad>(12);
+        __builder2.OpenComponent<LoadOverlay>(12);
         // load only changes inside SaveItem, so the indicator shows just while the host's Save
         // callback is running.
         __builder2.AddComponentParameter(13, "Status", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(load));
@@ -115,7 +115,7 @@ public class PelremexUploadFile : ComponentBase
   [global::Microsoft.AspNetCore.Components.Parameter()]
   public long MaxFileSize { get; set; } = 5;
   [global::Microsoft.AspNetCore.Components.Parameter()]
-  public TypeStorage TypeStorage { get; set; } = TypeStorage.LocalStorage;
+  public TypeStorage TypeStorage { get; set; } = TypeStorage.MegaByte;
   [global::Microsoft.AspNetCore.Components.Parameter()]
   public int MaxNumberOfFiles { get; set; } = 10;
   [global::Microsoft.AspNetCore.Components.Parameter()]

@@ -1,5 +1,4 @@
 using Pelremex.Component.Basic.Load;
-using Pelremex.Entities.Basic.PelremexText;
 using Pelremex.Entities.Basic.Enums;
 using Pelremex.Entities.Basic.Static.Extensions;
 using Pelremex.Entities.Basic.Static.Notification;
@@ -130,7 +129,7 @@ namespace Pelremex.Component.Basic.UploadFile
             // Captures the outer div as the default paste target, used when CopyZone is not
             // supplied.
             __builder.AddElementReferenceCapture(2, __value => { copyZone = __value; });
-            __builder.OpenComponent<global::Pelremex.Component.Basic.Load.PartialLoad>(3);
+            __builder.OpenComponent<global::Pelremex.Component.Basic.Load.LoadOverlay>(3);
             __builder.AddComponentParameter(4, "Status", load);
             __builder.AddComponentParameter(5, "Icon", IconLoad);
             __builder.CloseComponent();
@@ -290,7 +289,7 @@ namespace Pelremex.Component.Basic.UploadFile
         /// <param name="e">Argumentos</param>
         private async Task DetectedChange(InputFileChangeEventArgs e)
         {
-            // Shows the PartialLoad spinner while files are processed. The finally block clears it
+            // Shows the LoadOverlay spinner while files are processed. The finally block clears it
             // on every early return and on exceptions.
             load = true;
             try
