@@ -22,9 +22,9 @@ public class CustomComparer : IComparer<object>
         if (valueX == null) return -1;
         if (valueY == null) return 1;
 
-        // Only the left value is checked; its CompareTo receives the raw right value, so mixed
-        // types can throw instead of reaching the text fallback.
-        if (valueX is IComparable compX)
+        // Values of the same type compare through IComparable; mixed types fall to the text
+        // comparison below.
+        if (valueX is IComparable compX && valueX.GetType() == valueY.GetType())
         {
             return compX.CompareTo(valueY);
         }

@@ -163,12 +163,14 @@ public static class GridFilter
     {
         switch (value)
         {
-            // All numeric types widen to decimal before comparing; this throws for float/double
-            // NaN, infinity, or values beyond decimal's range.
+            // Float and double compare as double, so NaN, infinity and values beyond decimal's
+            // range compare too; the other numeric types widen to decimal.
             case byte or sbyte or short or ushort or int or uint or long or ulong or float or double or decimal:
                 if (TryNumber(wanted, out var number))
                 {
-                    return Convert.ToDecimal(value, CultureInfo.InvariantCulture).CompareTo(number);
+                    return value is float or double
+                        ? Convert.ToDouble(value, CultureInfo.InvariantCulture).CompareTo((double)number)
+                        : Convert.ToDecimal(value, CultureInfo.InvariantCulture).CompareTo(number);
                 }
                 break;
 

@@ -33,10 +33,13 @@ internal static class GridValue
         }
 
         // Mixed numeric types compare by value, so int 2 and double 2.0 are equal; NaN and
-        // infinity are excluded by IsNumber.
+        // infinity are excluded by IsNumber. A float or double compares as double, which holds
+        // values beyond decimal's range.
         if (IsNumber(x) && IsNumber(y))
         {
-            return Convert.ToDecimal(x, CultureInfo.InvariantCulture).CompareTo(Convert.ToDecimal(y, CultureInfo.InvariantCulture));
+            return x is float or double || y is float or double
+                ? Convert.ToDouble(x, CultureInfo.InvariantCulture).CompareTo(Convert.ToDouble(y, CultureInfo.InvariantCulture))
+                : Convert.ToDecimal(x, CultureInfo.InvariantCulture).CompareTo(Convert.ToDecimal(y, CultureInfo.InvariantCulture));
         }
 
         // Different non-numeric types compare by their culture-sensitive text, so the order
