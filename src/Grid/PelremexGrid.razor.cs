@@ -484,7 +484,7 @@ namespace Pelremex.Component.Basic.Grid
                         source = source.Where(item =>
                         {
                             var cell = f.Member!.Get(item);
-                            return conditions.Any(c => GridFilter.Matches(cell, c));
+                            return conditions.Count == 0 || conditions.Any(c => GridFilter.Matches(cell, c));
                         });
 
                         continue;
