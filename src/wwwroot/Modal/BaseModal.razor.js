@@ -1,6 +1,12 @@
-// Opens a BaseModal <dialog> as a modal window: Escape, dragging by the head and resizing.
+// Opens a BaseModal <dialog>: Escape, dragging by the head and resizing. It opens non-modally,
+// since its full-viewport layer (dimmed in pelremex.css) already covers the page, and a modal
+// dialog would make the toasts and notifications drawn above it unclickable.
+let layer = 1000;
+
 export function open(dialog, content, dotNetRef, options) {
-    dialog.showModal();
+    // Above the page and its full-page loader (z-index 1000), in the order the dialogs open.
+    dialog.style.zIndex = ++layer;
+    dialog.show();
 
     // Blazor owns the open state: Escape only asks .NET to close, or does nothing.
     const onKeyDown = e => {
@@ -8,9 +14,7 @@ export function open(dialog, content, dotNetRef, options) {
         e.preventDefault();
         if (options.esc) dotNetRef.invokeMethodAsync('RequestClose');
     };
-    const onCancel = e => e.preventDefault();
     dialog.addEventListener('keydown', onKeyDown);
-    dialog.addEventListener('cancel', onCancel);
 
     const head = content.querySelector('.head-pelremex-modal');
     let x = 0, y = 0, drag = null;
@@ -41,7 +45,6 @@ export function open(dialog, content, dotNetRef, options) {
         },
         dispose() {
             dialog.removeEventListener('keydown', onKeyDown);
-            dialog.removeEventListener('cancel', onCancel);
             head?.removeEventListener('pointerdown', onDown);
             head?.removeEventListener('pointermove', onMove);
             head?.removeEventListener('pointerup', onUp);
