@@ -281,10 +281,10 @@ namespace Pelremex.Component.Basic.Assign
         {
             if (source == null) return selected;
 
-            // A matching count is taken to mean everything visible is selected. Example: 3 of 5
-            // visible selected gives all 5; 5 of 5 gives none. A new list is returned so toggling
-            // never touches the clone.
-            return selected.Count == source.Count
+            // Everything visible already selected clears the selection; otherwise the visible items
+            // become the selection. Example: 3 of 5 visible selected gives all 5; 5 of 5 gives none.
+            // A new list is returned so toggling never touches the clone.
+            return source.TrueForAll(x => IsSelected(selected, GetKey(x)))
                 ? new List<TItem>()
                 : new List<TItem>(source);
         }

@@ -55,6 +55,7 @@ namespace Pelremex.Component.Basic.Form
         private bool _initialized;
         private TItem? _value;
         private TItem? _lastValueParameter;
+        private TItem? _lastInitialValue;
         private string? _inputValue;
         private IJSObjectReference? _module;
         private ElementReference _inputRef;
@@ -208,6 +209,7 @@ namespace Pelremex.Component.Basic.Form
             {
                 _initialized = true;
                 _lastValueParameter = Value;
+                _lastInitialValue = InitialValue;
                 var initial = Value ?? InitialValue;
                 if (initial is not null)
                     SetValue(initial);
@@ -219,8 +221,10 @@ namespace Pelremex.Component.Basic.Form
                 SetValue(Value);
             }
             else if (InitialValue is not null
-                 && !InitialValue.Equals(_value))
+                 && !InitialValue.Equals(_lastInitialValue))
             {
+                // A new InitialValue is applied once; the user's later choice is kept.
+                _lastInitialValue = InitialValue;
                 if (!ValueChanged.HasDelegate)
                 {
                     await OnChangeValue(InitialValue);
@@ -356,12 +360,14 @@ namespace Pelremex.Component.Basic.Form
         private async Task OnFocusOut()
         {
             // On leaving the field, the selection is kept only if the input still shows that
-            // option's Text exactly. Anything else, such as partial or edited text, clears the
-            // value to default, which also empties the input.
+            // option's search key, as OnInput matched it, and the input then shows its Text.
+            // Anything else, such as partial or edited text, clears the value to default, which
+            // also empties the input.
             var selected = FindOption(_value);
             if (selected is not null
-                && string.Equals(selected.Text, _inputValue, StringComparison.Ordinal))
+                && selected.SearchText == (_inputValue ?? string.Empty).ToSearchKey())
             {
+                _inputValue = selected.Text;
                 await HideOptionsAsync();
                 return;
             }

@@ -161,7 +161,7 @@ public class PelremexLayoutMenu : ComponentBase, IAsyncDisposable
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         // Apply only when a relevant parameter changed.
-        string key = $"{Style}|{CustomColor}|{EffectiveMode}|{ApplyThemeToDocument}";
+        string key = $"{Style}|{CustomColor}|{EffectiveMode}|{ApplyThemeToDocument}|{HeightTop}";
         // The key is stored before the script call, so a parameter set is applied once even if the
         // call throws. The first render always runs because the stored key starts as null.
         if (key == _appliedTheme) return;

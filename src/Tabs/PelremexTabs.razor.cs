@@ -155,8 +155,15 @@ public class PelremexTabs : ComponentBase
 
     internal void RemoveTab(PelremexContentTab tab)
     {
+        var removed = _tabs.IndexOf(tab);
         if (_tabs.Remove(tab))
         {
+            // The active tab keeps its place when one before it goes; when the active one goes,
+            // the tab now at its index, or the last one, takes over. The others' indices changed.
+            if (removed < ActiveTabIndex || ActiveTabIndex >= _tabs.Count)
+                _parameterActive = ActiveTabIndex = Math.Max(0, ActiveTabIndex - 1);
+            foreach (var t in _tabs)
+                t.Refresh();
             _tabRefs = new ElementReference[_tabs.Count];
             StateHasChanged();
         }

@@ -46,12 +46,15 @@ namespace Pelremex.Component.Basic.Tooltip
             try
             {
                 _module = await js.InvokeAsync<IJSObjectReference>("import", ModulePath);
-                // The user may have navigated away while the module was loading.
-                if (_disposed) return;
+                // The user may have navigated away while the module was loading; DisposeAsync
+                // found no module then, so it is released here.
+                if (_disposed) { await _module.DisposeAsync(); return; }
 
                 // The script receives both elements and returns a handle that must be told to
                 // dispose before it is released.
                 _handle = await _module.InvokeAsync<IJSObjectReference>("init", _wrapper, _bubble);
+                // A disposal during init found no handle, so it runs again to release it.
+                if (_disposed) await DisposeAsync();
             }
             catch (JSDisconnectedException)
             {

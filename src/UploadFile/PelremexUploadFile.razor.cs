@@ -25,8 +25,8 @@ public class PelremexUploadFile : ComponentBase
   // Logic
   protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
   {
-    // Nothing is rendered while Status is false. The component instance and its held files survive
-    // closing, because files is only replaced through OnChangeFiles.
+    // Nothing is rendered while Status is false. The picker is built anew on each opening, so the
+    // held files are dropped on closing.
     if (Status)
     {
       __builder.OpenElement(0, "div");
@@ -146,6 +146,13 @@ public class PelremexUploadFile : ComponentBase
   public string? IconLoad { get; set; } = "pelremex-spin5";
 
   // Methods
+  protected override void OnParametersSet()
+  {
+    // Closed, by the modal through OnClose or by the host, the held files go with the picker.
+    if (!Status)
+      files.Clear();
+  }
+
   private void OnChangeFiles(List<IBrowserFile> newFiles)
   {
     // Replace rather than append, so files always mirrors the latest set the picker reported. For
@@ -167,8 +174,8 @@ public class PelremexUploadFile : ComponentBase
       // Set before awaiting so the load indicator covers the whole save. The finally block clears
       // it whether Save succeeds or throws.
       load = true;
-      // The host receives the same list instance this component keeps. Later selections clear and
-      // refill that list.
+      // The host receives the same list instance this component keeps. Later selections and
+      // closing clear that list.
       await Save.InvokeAsync(files);
     }
     catch (Exception ex)

@@ -126,6 +126,8 @@ namespace Pelremex.Component.Basic.UploadFile
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "b-go1zuzpyfi");
+            // Focusable from script only, so the focus call below can reach it.
+            __builder.AddAttribute(84, "tabindex", "-1");
             // Captures the outer div as the default paste target, used when CopyZone is not
             // supplied.
             __builder.AddElementReferenceCapture(2, __value => { copyZone = __value; });
@@ -141,6 +143,7 @@ namespace Pelremex.Component.Basic.UploadFile
             __builder.AddAttribute(10, "ondragenter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragEnter));
             __builder.AddAttribute(11, "ondragleave", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragLeave));
             __builder.AddAttribute(12, "ondragover", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragOver));
+            __builder.AddAttribute(85, "ondrop", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragLeave));
             // Browsers refuse a drop unless dragover's default action is cancelled.
             __builder.AddEventPreventDefaultAttribute(13, "ondragover", true);
             __builder.AddAttribute(14, "b-go1zuzpyfi");
@@ -310,8 +313,9 @@ namespace Pelremex.Component.Basic.UploadFile
 
                 // New files are counted together with files already kept, and the whole batch is
                 // rejected. For example, 7 kept plus 4 chosen with a limit of 10 gives 11, so none
-                // of the 4 are added.
-                if (arquivo.Count + files.Count > MaxNumberOfFiles)
+                // of the 4 are added. In single-file mode the kept file is replaced, so it does not
+                // count.
+                if (arquivo.Count + (MultipleFile ? files.Count : 0) > MaxNumberOfFiles)
                 {
                     await jsI.Notification(PelremexNotification.NotificationError(TextErrorMaximumNumberFilesAccepted ?? PelremexText.ErrorMaxFiles, "pelremex-warning", true, 5));
                     return;
@@ -465,7 +469,7 @@ namespace Pelremex.Component.Basic.UploadFile
         private void OnDragOver(DragEventArgs e) => isHovering = true;
 
         /// <summary>
-        /// Retorna o estado de hover ao arquivo ser arrastado para fora da área.
+        /// Retorna o estado de hover ao arquivo ser arrastado para fora da área ou solto nela.
         /// </summary>
         private void OnDragLeave(DragEventArgs e) => isHovering = false;
 
