@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Pelremex.JSInterop.Base;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
@@ -13,7 +14,7 @@ namespace Pelremex.Component.Basic.Alert;
 public class PelremexAlert : ComponentBase
 {
   // Logic
-  protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+  protected override void BuildRenderTree(RenderTreeBuilder __builder)
   {
     if (_visible)
     {
@@ -21,21 +22,9 @@ public class PelremexAlert : ComponentBase
       // Class goes after the status modifier class, so callers can add or override styling. A null
       // Class leaves only a trailing space.
       __builder.AddAttribute(1, "class", "aui-alert aui-alert--" + PelremexStatusExtensions.Css(Status) + " " + Class);
-      global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2 = __builder;
-      PelremexStatus status = Status;
-      bool flag;
       // Warning and Error get role "alert" so screen readers announce them at once. Other statuses
       // use the polite "status" role.
-      bool num = status == PelremexStatus.Warning || status == PelremexStatus.Danger;
-      if (num)
-      {
-        flag = true;
-      }
-      else
-      {
-        flag = false;
-      }
-      __builder2.AddAttribute(2, "role", flag ? "alert" : "status");
+      __builder.AddAttribute(2, "role", Status == PelremexStatus.Warning || Status == PelremexStatus.Danger ? "alert" : "status");
       __builder.AddAttribute(3, "b-yly9c01ks1");
       if (ShowIcon)
       {
@@ -96,7 +85,7 @@ public class PelremexAlert : ComponentBase
         // text when CloseText is null.
         __builder.AddAttribute(30, "aria-label", CloseText ?? PelremexText.Close);
         __builder.AddAttribute(31, "title", CloseText ?? PelremexText.Close);
-        __builder.AddAttribute<MouseEventArgs>(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseAsync));
+        __builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseAsync));
         __builder.AddAttribute(33, "b-yly9c01ks1");
         __builder.AddMarkupContent(34, "<i class=\"pelremex-cancel\" aria-hidden=\"true\" b-yly9c01ks1></i>");
         __builder.CloseElement();
@@ -107,27 +96,27 @@ public class PelremexAlert : ComponentBase
   }
 
   // Properties
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? Title { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? Text { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public RenderFragment? ChildContent { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public RenderFragment? Actions { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public PelremexStatus Status { get; set; } = PelremexStatus.Info;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool ShowIcon { get; set; } = true;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? Icon { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool Closable { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public EventCallback OnClose { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? CloseText { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? Class { get; set; }
 
   // Logic
