@@ -10,6 +10,7 @@ using Pelremex.Entities.Basic.UI;
 using Pelremex.JSInterop.Base;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
@@ -23,7 +24,7 @@ namespace Pelremex.Component.Basic.UploadFile;
 public class PelremexUploadFile : ComponentBase
 {
   // Logic
-  protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+  protected override void BuildRenderTree(RenderTreeBuilder __builder)
   {
     // Nothing is rendered while Status is false. The picker is built anew on each opening, so the
     // held files are dropped on closing.
@@ -39,57 +40,57 @@ public class PelremexUploadFile : ComponentBase
       }
       );
       __builder.OpenComponent<PelremexModal>(2);
-      __builder.AddComponentParameter(3, "Status", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Status));
-      __builder.AddComponentParameter(4, "OnChangeStatus", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(EventCallback.Factory.Create<bool>(this, ChangeStatus)));
-      __builder.AddComponentParameter(5, "Resizable", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Resizable));
-      __builder.AddComponentParameter(6, "Draggable", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Draggable));
-      __builder.AddComponentParameter(7, "Outline", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Outline));
+      __builder.AddComponentParameter(3, "Status", Status);
+      __builder.AddComponentParameter(4, "OnChangeStatus", EventCallback.Factory.Create<bool>(this, ChangeStatus));
+      __builder.AddComponentParameter(5, "Resizable", Resizable);
+      __builder.AddComponentParameter(6, "Draggable", Draggable);
+      __builder.AddComponentParameter(7, "Outline", Outline);
       // One Outline flag drives both the modal and its buttons.
-      __builder.AddComponentParameter(8, "OutlineButton", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Outline));
-      __builder.AddComponentParameter(9, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Title ?? PelremexText.UploadTitle));
-      __builder.AddComponentParameter(10, "TextClose", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextClose));
-      __builder.AddAttribute(11, "ChildContent", (RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+      __builder.AddComponentParameter(8, "OutlineButton", Outline);
+      __builder.AddComponentParameter(9, "Title", Title ?? PelremexText.UploadTitle);
+      __builder.AddComponentParameter(10, "TextClose", TextClose);
+      __builder.AddAttribute(11, "ChildContent", (RenderFragment)(__builder2 =>
       {
         __builder2.OpenComponent<LoadOverlay>(12);
         // load only changes inside SaveItem, so the indicator shows just while the host's Save
         // callback is running.
-        __builder2.AddComponentParameter(13, "Status", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(load));
-        __builder2.AddComponentParameter(14, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(IconLoad));
+        __builder2.AddComponentParameter(13, "Status", load);
+        __builder2.AddComponentParameter(14, "Icon", IconLoad);
         __builder2.CloseComponent();
         __builder2.AddMarkupContent(15, "\n                ");
         __builder2.OpenComponent<PelremexUploadFileEmbedded>(16);
         // Size, count and extension limits are passed through unchanged. The embedded picker
         // applies them, and this component does not re-check them.
-        __builder2.AddComponentParameter(17, "MaxFileSize", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MaxFileSize));
-        __builder2.AddComponentParameter(18, "TypeStorage", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TypeStorage));
-        __builder2.AddComponentParameter(19, "MaxNumberOfFiles", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MaxNumberOfFiles));
-        __builder2.AddComponentParameter(20, "MultipleFile", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MultipleFile));
-        __builder2.AddComponentParameter(21, "SupportedExtensions", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(SupportedExtensions));
-        __builder2.AddComponentParameter(22, "TextBrowse", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextBrowse));
-        __builder2.AddComponentParameter(23, "TextErrorFileTooBig", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextErrorFileTooBig));
-        __builder2.AddComponentParameter(24, "TextErrorMaximumNumberFilesAccepted", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextErrorMaximumNumberFilesAccepted));
-        __builder2.AddComponentParameter(25, "TextErrorWrongFileExtension", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextErrorWrongFileExtension));
-        __builder2.AddComponentParameter(26, "TextFileName", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextFileName));
-        __builder2.AddComponentParameter(27, "TextFileSize", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextFileSize));
+        __builder2.AddComponentParameter(17, "MaxFileSize", MaxFileSize);
+        __builder2.AddComponentParameter(18, "TypeStorage", TypeStorage);
+        __builder2.AddComponentParameter(19, "MaxNumberOfFiles", MaxNumberOfFiles);
+        __builder2.AddComponentParameter(20, "MultipleFile", MultipleFile);
+        __builder2.AddComponentParameter(21, "SupportedExtensions", SupportedExtensions);
+        __builder2.AddComponentParameter(22, "TextBrowse", TextBrowse);
+        __builder2.AddComponentParameter(23, "TextErrorFileTooBig", TextErrorFileTooBig);
+        __builder2.AddComponentParameter(24, "TextErrorMaximumNumberFilesAccepted", TextErrorMaximumNumberFilesAccepted);
+        __builder2.AddComponentParameter(25, "TextErrorWrongFileExtension", TextErrorWrongFileExtension);
+        __builder2.AddComponentParameter(26, "TextFileName", TextFileName);
+        __builder2.AddComponentParameter(27, "TextFileSize", TextFileSize);
         // The picker reports its selection here, and the Save button's enabled state below depends
         // on it.
-        __builder2.AddComponentParameter(28, "OnChange", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(EventCallback.Factory.Create<List<IBrowserFile>>(this, OnChangeFiles)));
-        __builder2.AddComponentParameter(29, "IconLoad", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(IconLoad));
-        __builder2.AddComponentParameter(30, "CopyZone", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(new global::Microsoft.AspNetCore.Components.ElementReference?(copyZone)));
+        __builder2.AddComponentParameter(28, "OnChange", EventCallback.Factory.Create<List<IBrowserFile>>(this, OnChangeFiles));
+        __builder2.AddComponentParameter(29, "IconLoad", IconLoad);
+        __builder2.AddComponentParameter(30, "CopyZone", (ElementReference?)copyZone);
         __builder2.CloseComponent();
       }
       ));
-      __builder.AddAttribute(31, "ButtonOption", (RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+      __builder.AddAttribute(31, "ButtonOption", (RenderFragment)(__builder2 =>
       {
         __builder2.OpenComponent<PelremexButton>(32);
-        __builder2.AddComponentParameter(33, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(TextSave ?? PelremexText.Save));
-        __builder2.AddComponentParameter(34, "Type", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(ButtonType.Button));
-        __builder2.AddComponentParameter(35, "Outline", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Outline));
+        __builder2.AddComponentParameter(33, "Text", TextSave ?? PelremexText.Save);
+        __builder2.AddComponentParameter(34, "Type", ButtonType.Button);
+        __builder2.AddComponentParameter(35, "Outline", Outline);
         // The Save button's Status is true only while at least one file is held. SaveItem also
         // guards against the empty case on its own.
-        __builder2.AddComponentParameter(36, "Status", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(files.Count > 0));
-        __builder2.AddComponentParameter(37, "Style", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(PelremexStyle.PrimaryGradient));
-        __builder2.AddComponentParameter(38, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(EventCallback.Factory.Create<MouseEventArgs>(this, SaveItem)));
+        __builder2.AddComponentParameter(36, "Status", files.Count > 0);
+        __builder2.AddComponentParameter(37, "Style", PelremexStyle.PrimaryGradient);
+        __builder2.AddComponentParameter(38, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveItem));
         __builder2.CloseComponent();
       }
       ));
@@ -99,50 +100,50 @@ public class PelremexUploadFile : ComponentBase
   }
 
   // Parameters
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool Status { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool Draggable { get; set; } = true;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool Outline { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool Resizable { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public bool MultipleFile { get; set; } = true;
   /// <summary>
   /// Passed through unchanged to the picker. Its unit is defined by PelremexUploadFileEmbedded.
   /// </summary>
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public long MaxFileSize { get; set; } = 5;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public TypeStorage TypeStorage { get; set; } = TypeStorage.MegaByte;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public int MaxNumberOfFiles { get; set; } = 10;
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public List<string>? SupportedExtensions { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public EventCallback<bool> OnClose { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public EventCallback<List<IBrowserFile>> Save { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? Title { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextClose { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextSave { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextFileName { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextFileSize { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextBrowse { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextErrorMaximumNumberFilesAccepted { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextErrorWrongFileExtension { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? TextErrorFileTooBig { get; set; }
-  [global::Microsoft.AspNetCore.Components.Parameter()]
+  [Parameter]
   public string? IconLoad { get; set; } = "pelremex-spin5";
 
   // Methods
