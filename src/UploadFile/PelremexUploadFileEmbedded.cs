@@ -131,7 +131,7 @@ namespace Pelremex.Component.Basic.UploadFile
             // Captures the outer div as the default paste target, used when CopyZone is not
             // supplied.
             __builder.AddElementReferenceCapture(2, __value => { copyZone = __value; });
-            __builder.OpenComponent<global::Pelremex.Component.Basic.Load.LoadOverlay>(3);
+            __builder.OpenComponent<LoadOverlay>(3);
             __builder.AddComponentParameter(4, "Status", load);
             __builder.AddComponentParameter(5, "Icon", IconLoad);
             __builder.CloseComponent();
@@ -140,10 +140,10 @@ namespace Pelremex.Component.Basic.UploadFile
             // Lets the drop area take keyboard focus.
             __builder.AddAttribute(8, "tabindex", "1");
             __builder.AddAttribute(9, "class", "cont-upload-doc" + (isHovering ? " hover" : string.Empty));
-            __builder.AddAttribute(10, "ondragenter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragEnter));
-            __builder.AddAttribute(11, "ondragleave", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragLeave));
-            __builder.AddAttribute(12, "ondragover", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragOver));
-            __builder.AddAttribute(85, "ondrop", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.DragEventArgs>(this, OnDragLeave));
+            __builder.AddAttribute(10, "ondragenter", EventCallback.Factory.Create<DragEventArgs>(this, OnDragEnter));
+            __builder.AddAttribute(11, "ondragleave", EventCallback.Factory.Create<DragEventArgs>(this, OnDragLeave));
+            __builder.AddAttribute(12, "ondragover", EventCallback.Factory.Create<DragEventArgs>(this, OnDragOver));
+            __builder.AddAttribute(85, "ondrop", EventCallback.Factory.Create<DragEventArgs>(this, OnDragLeave));
             // Browsers refuse a drop unless dragover's default action is cancelled.
             __builder.AddEventPreventDefaultAttribute(13, "ondragover", true);
             __builder.AddAttribute(14, "b-go1zuzpyfi");
@@ -160,23 +160,23 @@ namespace Pelremex.Component.Basic.UploadFile
             // one.
             if (MultipleFile)
             {
-                __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Forms.InputFile>(21);
+                __builder.OpenComponent<InputFile>(21);
                 __builder.AddComponentParameter(22, "multiple", true);
                 __builder.AddComponentParameter(23, "id", inputId);
-                __builder.AddComponentParameter(24, "OnChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, DetectedChange));
+                __builder.AddComponentParameter(24, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, DetectedChange));
                 __builder.AddComponentParameter(25, "accept", GetSupportedExtensions());
                 __builder.AddComponentParameter(26, "aria-label", TextBrowse ?? PelremexText.UploadBrowse);
-                __builder.AddComponentReferenceCapture(27, __value => { inputFile = (global::Microsoft.AspNetCore.Components.Forms.InputFile)__value; });
+                __builder.AddComponentReferenceCapture(27, __value => { inputFile = (InputFile)__value; });
                 __builder.CloseComponent();
             }
             else
             {
-                __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Forms.InputFile>(28);
+                __builder.OpenComponent<InputFile>(28);
                 __builder.AddComponentParameter(29, "id", inputId);
-                __builder.AddComponentParameter(30, "OnChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, DetectedChange));
+                __builder.AddComponentParameter(30, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, DetectedChange));
                 __builder.AddComponentParameter(31, "accept", GetSupportedExtensions());
                 __builder.AddComponentParameter(32, "aria-label", TextBrowse ?? PelremexText.UploadBrowse);
-                __builder.AddComponentReferenceCapture(33, __value => { inputFile = (global::Microsoft.AspNetCore.Components.Forms.InputFile)__value; });
+                __builder.AddComponentReferenceCapture(33, __value => { inputFile = (InputFile)__value; });
                 __builder.CloseComponent();
             }
 
@@ -259,7 +259,7 @@ namespace Pelremex.Component.Basic.UploadFile
                     __builder.AddAttribute(80, "title", PelremexText.RemoveFile);
                     // Each button's lambda captures its own itemFile, because a foreach variable
                     // is fresh on every iteration.
-                    __builder.AddAttribute(81, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => RemoveItemFile(itemFile)));
+                    __builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveItemFile(itemFile)));
                     __builder.AddAttribute(82, "b-go1zuzpyfi");
                     __builder.AddMarkupContent(83, "<i class=\"pelremex-trash-empty\" aria-hidden=\"true\" b-go1zuzpyfi></i>");
                     __builder.CloseElement();
@@ -352,7 +352,7 @@ namespace Pelremex.Component.Basic.UploadFile
                     }
 
                     // Files that are not images get an empty Name and show the generic icon.
-                    var GenerateItem = new SelectList<IBrowserFile>()
+                    var item = new SelectList<IBrowserFile>()
                     {
                         Value = file,
                         Name = IsImageFile(file.Name) ? await GetIMGToBase64(file) : string.Empty
@@ -363,7 +363,7 @@ namespace Pelremex.Component.Basic.UploadFile
                     if (MultipleFile is false)
                         files.Clear();
 
-                    files.Add(GenerateItem);
+                    files.Add(item);
                     changed = true;
 
                     // In single-file mode only the first accepted file of the batch is kept.
