@@ -100,8 +100,8 @@ public class PelremexButton : ComponentBase
         }
 
         __builder.OpenComponent<PelremexTooltip>(1);
-        __builder.AddComponentParameter(2, "Text", (object)Title);
-        __builder.AddComponentParameter(3, "Placement", (object)TitlePlacement);
+        __builder.AddComponentParameter(2, "Text", Title);
+        __builder.AddComponentParameter(3, "Placement", TitlePlacement);
         __builder.AddAttribute(4, "ChildContent", (RenderFragment)(__builder2 =>
         {
             __builder2.AddContent(5, ButtonMarkup);
@@ -124,7 +124,7 @@ public class PelremexButton : ComponentBase
         // Blazor omits a boolean attribute whose value is false, so disabled appears only when
         // Status is false.
         __builder.AddAttribute(13, "disabled", !Status);
-        __builder.AddAttribute<MouseEventArgs>(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickEvent));
+        __builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickEvent));
         __builder.AddAttribute(15, "b-k9hfxl014a");
         __builder.AddElementReferenceCapture(16, __value => itemFocus = __value);
 

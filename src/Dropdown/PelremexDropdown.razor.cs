@@ -50,8 +50,8 @@ namespace Pelremex.Component.Basic.Dropdown
                 if (IsIconOnly)
                 {
                     __builder2.OpenComponent<Pelremex.Component.Basic.Tooltip.PelremexTooltip>(7);
-                    __builder2.AddComponentParameter(8, "Text", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(AriaLabel ?? PelremexText.MoreActions)));
-                    __builder2.AddComponentParameter(9, "Class", (object)"aui-dropdown__tip");
+                    __builder2.AddComponentParameter(8, "Text", AriaLabel ?? PelremexText.MoreActions);
+                    __builder2.AddComponentParameter(9, "Class", "aui-dropdown__tip");
                     __builder2.AddComponentParameter(10, "ChildContent", (RenderFragment)((__builder3) =>
                     {
                         __builder3.AddContent(11, Trigger);
@@ -97,8 +97,8 @@ namespace Pelremex.Component.Basic.Dropdown
             __builder2.AddAttribute(28, "aria-label", IsIconOnly ? AriaLabel ?? PelremexText.MoreActions
                                         : AriaLabel);
             __builder2.AddAttribute(29, "disabled", Disabled);
-            __builder2.AddAttribute(30, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, ToggleAsync));
-            __builder2.AddAttribute(31, "onkeydown", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, OnTriggerKeyDown));
+            __builder2.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleAsync));
+            __builder2.AddAttribute(31, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnTriggerKeyDown));
             __builder2.AddAttribute(32, "b-bdewptzbpw");
             __builder2.AddElementReferenceCapture(33, (__value) => { _trigger = __value; });
             if (!string.IsNullOrEmpty(TriggerIcon))

@@ -15,16 +15,15 @@ namespace Pelremex.Component.Basic.Dropdown
             __builder.AddMarkupContent(0, "<div class=\"aui-dropdown__separator\" role=\"separator\"></div>");
             // The heading is emitted only for a non-empty title, so a bare separator renders a
             // single element.
-            if (!string.IsNullOrEmpty(this.Title))
+            if (!string.IsNullOrEmpty(Title))
             {
                 __builder.OpenElement(1, "div");
                 __builder.AddAttribute(2, "class", "aui-dropdown__group");
                 __builder.AddAttribute(3, "role", "presentation");
-                __builder.AddContent(4, this.Title);
+                __builder.AddContent(4, Title);
                 __builder.CloseElement();
             }
         }
-        public PelremexDropdownSeparator() : base() { }
         [Parameter] public string Title { get; set; }
         [Inject] private NavigationManager navidationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }

@@ -155,9 +155,7 @@ namespace Pelremex.Component.Basic.Layout
                 builder.AddComponentParameter(11, "Mode", Mode);
                 builder.AddComponentParameter(12, "AllowAuto", AllowAuto);
                 builder.AddComponentParameter(13, "Inline", true);
-                // The cast matches the mode selector's nullable parameter type; passing a plain
-                // bool would fail the parameter assignment at runtime.
-                builder.AddComponentParameter(14, "ShowTooltip", (bool?)ShowTooltips);
+                builder.AddComponentParameter(14, "ShowTooltip", ShowTooltips);
                 // The callback targets this component, so after a mode change this switcher
                 // re-renders along with the host.
                 builder.AddComponentParameter(15, "OnChange", EventCallback.Factory.Create<PelremexThemeMode>(this, SelectMode));

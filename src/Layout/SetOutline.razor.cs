@@ -60,8 +60,8 @@ public class SetOutline : ComponentBase
         if (ShowTooltip == true)
         {
             __builder.OpenComponent<Tooltip.PelremexTooltip>(0);
-            __builder.AddComponentParameter(1, "Text", (string)NextLabel);
-            __builder.AddComponentParameter(2, "Placement", (object)Tooltip.PelremexTooltipPlacement.Bottom);
+            __builder.AddComponentParameter(1, "Text", NextLabel);
+            __builder.AddComponentParameter(2, "Placement", Tooltip.PelremexTooltipPlacement.Bottom);
             __builder.AddAttribute(3, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 __builder2.AddContent(4, Button(null));
@@ -82,7 +82,7 @@ public class SetOutline : ComponentBase
         __builder.AddAttribute(10, "title", title);
         // Mode is never changed here. The parent must handle OnChange and pass the new Mode back,
         // or the button keeps offering the same next mode.
-        __builder.AddAttribute<MouseEventArgs>(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnChange.InvokeAsync(NextMode)));
+        __builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnChange.InvokeAsync(NextMode)));
         __builder.AddAttribute(12, "b-3w5t0sb6w3");
         __builder.CloseElement();
     };

@@ -25,9 +25,9 @@ public class PelremexModalHost : ComponentBase, IDisposable
             RenderFragment childContent = __builder2 =>
             {
                 __builder2.OpenComponent<CascadingValue<PelremexModalReference>>(36);
-                __builder2.AddComponentParameter(37, "Value", (object?)modal.Reference);
-                __builder2.AddComponentParameter(38, "IsFixed", (object?)true);
-                __builder2.AddComponentParameter(39, "ChildContent", (object?)(RenderFragment)(__builder3 => __builder3.AddContent(40, modal.Content)));
+                __builder2.AddComponentParameter(37, "Value", modal.Reference);
+                __builder2.AddComponentParameter(38, "IsFixed", true);
+                __builder2.AddComponentParameter(39, "ChildContent", (RenderFragment)(__builder3 => __builder3.AddContent(40, modal.Content)));
                 __builder2.CloseComponent();
             };
 
