@@ -16,7 +16,7 @@ public partial class NotData : ComponentBase
     /// These injected services are not used in this class's own code.
     /// </summary>
     [Inject]
-    private NavigationManager navidationManager { get; set; } = default!;
+    private NavigationManager navigationManager { get; set; } = default!;
 
     [Inject]
     private PelremexJSInterop jsI { get; set; } = default!;

@@ -138,7 +138,7 @@ public class PelremexAlert : ComponentBase
 
   // Inyections
   [Inject]
-  private NavigationManager navidationManager { get; set; } = default!;
+  private NavigationManager navigationManager { get; set; } = default!;
   [Inject]
   private PelremexJSInterop jsI { get; set; } = default!;
   [Inject]

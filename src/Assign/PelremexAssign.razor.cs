@@ -15,7 +15,7 @@ namespace Pelremex.Component.Basic.Assign
     {
         // ---------- ---------- ---------- ---------- ---------- ----------
         [Inject]
-        private NavigationManager navidationManager { get; set; }
+        private NavigationManager navigationManager { get; set; }
         [Inject]
         private PelremexJSInterop jsI { get; set; }
         [Inject]

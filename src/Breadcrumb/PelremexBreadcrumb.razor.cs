@@ -10,7 +10,7 @@ namespace Pelremex.Component.Basic.Breadcrumb;
 public class PelremexBreadcrumb : ComponentBase
 {
     [Inject]
-    private NavigationManager navidationManager { get; set; }
+    private NavigationManager navigationManager { get; set; }
 
     [Inject]
     private PelremexJSInterop jsI { get; set; }

@@ -14,7 +14,7 @@ public class PelremexButton : ComponentBase
 {
     private ElementReference itemFocus;
 
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
 
     [Inject] private PelremexJSInterop jsI { get; set; }
 

@@ -13,7 +13,7 @@ public class ConfirmBody : ComponentBase
     private const string CssScope = "b-b962b16z8z";
 
     [Inject]
-    private NavigationManager navidationManager { get; set; }
+    private NavigationManager navigationManager { get; set; }
     [Inject]
     private PelremexJSInterop jsI { get; set; }
     [Inject]

@@ -236,7 +236,7 @@ namespace Pelremex.Component.Basic.Dropdown
             _self?.Dispose();
         }
         [Inject] private IJSRuntime js { get; set; }
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }
         private static readonly string ModulePath = PelremexModule.Path("./_content/Pelremex.Component.Basic/Dropdown/PelremexDropdown.razor.js");
     }

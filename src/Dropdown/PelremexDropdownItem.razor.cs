@@ -9,7 +9,7 @@ namespace Pelremex.Component.Basic.Dropdown;
 public class PelremexDropdownItem : ComponentBase
 {
     [Inject]
-    private NavigationManager navidationManager { get; set; } = default!;
+    private NavigationManager navigationManager { get; set; } = default!;
 
     [Inject]
     private PelremexJSInterop jsI { get; set; } = default!;

@@ -25,7 +25,7 @@ namespace Pelremex.Component.Basic.Dropdown
             }
         }
         [Parameter] public string Title { get; set; }
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }
         [Inject] private IJSRuntime js { get; set; }
     }

@@ -14,7 +14,7 @@ namespace Pelremex.Component.Basic.Form;
 public class PelremexCheckbox : ComponentBase, IDisposable
 {
     [Inject]
-    private NavigationManager navidationManager { get; set; } = default!;
+    private NavigationManager navigationManager { get; set; } = default!;
 
     [Inject]
     private PelremexJSInterop jsI { get; set; } = default!;

@@ -61,7 +61,7 @@ namespace Pelremex.Component.Basic.Form
         private ElementReference _inputRef;
         private ElementReference _optionsRef;
 
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }
         [Inject] private IJSRuntime js { get; set; }
         [Parameter] public string Id { get; set; }

@@ -35,7 +35,7 @@ public class PelremexContentInput : ComponentBase
         await OnClickIcon.InvokeAsync();
     }
     [Inject]
-    private NavigationManager navidationManager { get; set; }
+    private NavigationManager navigationManager { get; set; }
 
     [Inject]
     private PelremexJSInterop jsI { get; set; }

@@ -12,7 +12,7 @@ namespace Pelremex.Component.Basic.Form
         private bool showPassword;
         private bool? appliedShowPassword;
 
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }
         [Inject] private IJSRuntime js { get; set; }
         [Parameter] public string Id { get; set; }

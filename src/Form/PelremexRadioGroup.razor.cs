@@ -15,7 +15,7 @@ namespace Pelremex.Component.Basic.Form;
 public class PelremexRadioGroup<TValue> : ComponentBase, IDisposable
 {
     [Inject]
-    private NavigationManager navidationManager { get; set; } = default!;
+    private NavigationManager navigationManager { get; set; } = default!;
 
     [Inject]
     private PelremexJSInterop jsI { get; set; } = default!;

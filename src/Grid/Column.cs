@@ -33,7 +33,7 @@ public class Column<TItem> : ComponentBase, IDisposable
     private List<object>? _enumValues;
     private object? _filterValue;
     private int _filterVersion;
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
     [Inject] private PelremexJSInterop jsI { get; set; }
     [Inject] private IJSRuntime js { get; set; }
 

@@ -123,7 +123,7 @@ namespace Pelremex.Component.Basic.Grid
         [Parameter] public Func<TItem, string?>? RowClass { get; set; }
 
         [Inject]
-        private NavigationManager navidationManager { get; set; } = default!;
+        private NavigationManager navigationManager { get; set; } = default!;
 
         [Inject]
         private PelremexJSInterop jsI { get; set; } = default!;

@@ -22,7 +22,7 @@ public class PelremexLanguageSwitcher : ComponentBase
     [Parameter] public string? Class { get; set; }
     [Parameter] public string? AriaLabel { get; set; }
 
-    [Inject] private NavigationManager navidationManager { get; set; } = default!;
+    [Inject] private NavigationManager navigationManager { get; set; } = default!;
     [Inject] private PelremexJSInterop jsI { get; set; } = default!;
     [Inject] private IJSRuntime js { get; set; } = default!;
 

@@ -13,7 +13,7 @@ namespace Pelremex.Component.Basic.Layout;
 
 public class PelremexLayoutMenu : ComponentBase, IAsyncDisposable
 {
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
     [Inject] private PelremexJSInterop jsI { get; set; }
     [Inject] private IJSRuntime js { get; set; }
 

@@ -41,7 +41,7 @@ namespace Pelremex.Component.Basic.Layout
                 .Select(t => (t.Theme, t.Color, LabelOf(t.Theme)));
 
         [Inject]
-        private NavigationManager navidationManager { get; set; }
+        private NavigationManager navigationManager { get; set; }
 
         [Inject]
         private PelremexJSInterop jsI { get; set; }

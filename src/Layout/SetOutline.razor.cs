@@ -9,7 +9,7 @@ namespace Pelremex.Component.Basic.Layout;
 
 public class SetOutline : ComponentBase
 {
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
 
     [Inject] private PelremexJSInterop jsI { get; set; }
 

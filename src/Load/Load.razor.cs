@@ -14,7 +14,7 @@ namespace Pelremex.Component.Basic.Load
         [Parameter]
         public string Icon { get; set; } = "pelremex-spin1";
         [Inject]
-        NavigationManager navidationManager { get; set; }
+        NavigationManager navigationManager { get; set; }
         [Inject]
         JSInterop.Base.PelremexJSInterop jsI { get; set; }
         [Inject]

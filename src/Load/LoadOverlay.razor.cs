@@ -8,7 +8,7 @@ namespace Pelremex.Component.Basic.Load;
 public class LoadOverlay : ComponentBase
 {
     [Inject]
-    private NavigationManager navidationManager { get; set; }
+    private NavigationManager navigationManager { get; set; }
     [Inject]
     private PelremexJSInterop jsI { get; set; }
     [Inject]

@@ -9,7 +9,7 @@ namespace Pelremex.Component.Basic.Modal;
 
 public partial class BaseModal : ComponentBase, IAsyncDisposable
 {
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
     [Inject] private PelremexJSInterop jsI { get; set; }
     [Inject] private IJSRuntime js { get; set; }
 

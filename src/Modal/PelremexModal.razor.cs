@@ -72,7 +72,7 @@ public class PelremexModal : ComponentBase
     public EventCallback<PelremexWidth> OnChangeWidth { get; set; }
 
     [Inject]
-    private NavigationManager navidationManager { get; set; }
+    private NavigationManager navigationManager { get; set; }
 
     [Inject]
     private PelremexJSInterop jsI { get; set; }

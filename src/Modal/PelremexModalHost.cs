@@ -140,7 +140,7 @@ public class PelremexModalHost : ComponentBase, IDisposable
         }
     }
 
-    [Inject] NavigationManager navidationManager { get; set; } = null!;
+    [Inject] NavigationManager navigationManager { get; set; } = null!;
     [Inject] PelremexJSInterop jsI { get; set; } = null!;
     [Inject] IJSRuntime js { get; set; } = null!;
 }

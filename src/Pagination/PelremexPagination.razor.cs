@@ -21,7 +21,7 @@ namespace Pelremex.Component.Basic.Pagination
         /// </summary>
         private const string CssScope = "b-1omig1rogw";
 
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private Pelremex.JSInterop.Base.PelremexJSInterop jsI { get; set; }
         [Inject] private IJSRuntime js { get; set; }
 

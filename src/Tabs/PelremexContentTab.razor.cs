@@ -15,7 +15,7 @@ public class PelremexContentTab : ComponentBase, IDisposable
     [Parameter] public bool Disabled { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
-    [Inject] private NavigationManager navidationManager { get; set; } = default!;
+    [Inject] private NavigationManager navigationManager { get; set; } = default!;
     [Inject] private PelremexJSInterop jsI { get; set; } = default!;
     [Inject] private IJSRuntime js { get; set; } = default!;
 

@@ -24,7 +24,7 @@ public class PelremexTabs : ComponentBase
     private int? _focusPending;
     private int? _parameterActive;
 
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
     [Inject] private PelremexJSInterop jsI { get; set; }
     [Inject] private IJSRuntime js { get; set; }
 

@@ -10,7 +10,7 @@ namespace Pelremex.Component.Basic.Toast;
 public partial class PelremexToastHost : ComponentBase, IAsyncDisposable
 {
     [Inject] private IServiceProvider Services { get; set; }
-    [Inject] private NavigationManager navidationManager { get; set; }
+    [Inject] private NavigationManager navigationManager { get; set; }
     [Inject] private PelremexJSInterop jsI { get; set; }
     [Inject] private IJSRuntime js { get; set; }
 

@@ -24,7 +24,7 @@ namespace Pelremex.Component.Basic.Tooltip
         [Parameter] public string? Class { get; set; }
 
         [Inject] private IJSRuntime js { get; set; }
-        [Inject] private NavigationManager navidationManager { get; set; }
+        [Inject] private NavigationManager navigationManager { get; set; }
         [Inject] private PelremexJSInterop jsI { get; set; }
 
         private static readonly string ModulePath = PelremexModule.Path("./_content/Pelremex.Component.Basic/Tooltip/PelremexTooltip.razor.js");

@@ -201,7 +201,7 @@ public class PelremexUploadFile : ComponentBase
 
   // Inyections
   [Inject]
-  private NavigationManager navidationManager { get; set; } = default!;
+  private NavigationManager navigationManager { get; set; } = default!;
   [Inject]
   private PelremexJSInterop jsI { get; set; } = default!;
   [Inject]

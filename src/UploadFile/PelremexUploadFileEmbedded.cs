@@ -21,7 +21,7 @@ namespace Pelremex.Component.Basic.UploadFile
     public class PelremexUploadFileEmbedded : ComponentBase, IAsyncDisposable
     {
         #region injects
-        [Inject] private NavigationManager navidationManager { get; set; } = null!;
+        [Inject] private NavigationManager navigationManager { get; set; } = null!;
         [Inject] private PelremexJSInterop jsI { get; set; } = null!;
         [Inject] private IJSRuntime js { get; set; } = null!;
         #endregion
