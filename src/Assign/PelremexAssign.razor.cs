@@ -93,8 +93,8 @@ namespace Pelremex.Component.Basic.Assign
         }
         int unAssignedTotal;
         int assignedTotal;
-        int unAssignedTotalSerach;
-        int assignedTotalSerach;
+        int unAssignedTotalSearch;
+        int assignedTotalSearch;
         // ---------- ---------- ---------- ---------- ---------- ----------
         public void Refresh()
         {
@@ -110,7 +110,7 @@ namespace Pelremex.Component.Basic.Assign
         {
             unAssignedSelected = new();
             assignedSelected = new();
-            UpdateCenterBottoms();
+            UpdateCenterButtons();
         }
         private void ApplyFilters()
         {
@@ -123,7 +123,7 @@ namespace Pelremex.Component.Basic.Assign
                 cloneUnAssignedList, unAssignedSelected);
 
             UpdateTotals();
-            UpdateCenterBottoms();
+            UpdateCenterButtons();
         }
         private void SelectedAllAssigned()
         {
@@ -131,7 +131,7 @@ namespace Pelremex.Component.Basic.Assign
                 cloneAssignedList, assignedSelected);
 
             UpdateTotals();
-            UpdateCenterBottoms();
+            UpdateCenterButtons();
         }
         // ---------- ---------- ---------- ---------- ---------- ----------
         // CENTER
@@ -141,18 +141,18 @@ namespace Pelremex.Component.Basic.Assign
             // Both moves run with update false because ResetSelections between them would drop the
             // assigned-side selection before it is moved. The swap then ends with a single reset,
             // filter pass and save.
-            await ToAssing(false);
+            await ToAssign(false);
             // Items just moved in are not in assignedSelected, so they stay assigned. RemoveByKey
             // takes the first key match, and the moved items were appended at the end, so an
             // existing item with an equal key is the one removed.
-            await ToUnAssing(false);
+            await ToUnAssign(false);
 
             ResetSelections();
             ApplyFilters();
 
             await Save();
         }
-        private async Task ToAssing(bool update = true)
+        private async Task ToAssign(bool update = true)
         {
             var result = MoveItems(
                 unAssignedSelected,
@@ -171,7 +171,7 @@ namespace Pelremex.Component.Basic.Assign
                 await Save();
             }
         }
-        private async Task ToUnAssing(bool update = true)
+        private async Task ToUnAssign(bool update = true)
         {
             var result = MoveItems(
                 assignedSelected,
@@ -188,7 +188,7 @@ namespace Pelremex.Component.Basic.Assign
                 await Save();
             }
         }
-        private void UpdateCenterBottoms()
+        private void UpdateCenterButtons()
         {
             cssA = unAssignedSelected?.Count > 0 ? "active-a" : null;
             cssC = assignedSelected?.Count > 0 ? "active-c" : null;
@@ -201,7 +201,7 @@ namespace Pelremex.Component.Basic.Assign
         private void SelectedUnAssigned(TItem item)
         {
             ToggleSelection(unAssignedSelected, item);
-            UpdateCenterBottoms();
+            UpdateCenterButtons();
         }
         // ---------- ---------- ---------- ---------- ---------- ----------
         // LIST ASSIGNED
@@ -209,7 +209,7 @@ namespace Pelremex.Component.Basic.Assign
         private void SelectedAssigned(TItem item)
         {
             ToggleSelection(assignedSelected, item);
-            UpdateCenterBottoms();
+            UpdateCenterButtons();
         }
         // ---------- ---------- ---------- ---------- ---------- ----------
         // UNASSIGNED
@@ -274,8 +274,8 @@ namespace Pelremex.Component.Basic.Assign
             // Shown as visible/total, e.g. 2/7 when a search matches two of seven items.
             unAssignedTotal = UnAssignedList?.Count ?? 0;
             assignedTotal = AssignedList?.Count ?? 0;
-            unAssignedTotalSerach = cloneUnAssignedList?.Count ?? 0;
-            assignedTotalSerach = cloneAssignedList?.Count ?? 0;
+            unAssignedTotalSearch = cloneUnAssignedList?.Count ?? 0;
+            assignedTotalSearch = cloneAssignedList?.Count ?? 0;
         }
         private List<TItem> ToggleSelectAll(List<TItem> source, List<TItem> selected)
         {
