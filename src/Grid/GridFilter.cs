@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Text.Json;
-using Pelremex.Component.Basic.Grid;
 
 namespace Pelremex.Component.Basic.Grid;
 
@@ -217,9 +216,9 @@ public static class GridFilter
 
         // Fallback for types with no case above, or when the text did not parse as that type:
         // numeric-looking text still compares as numbers, so "10" > "9".
-        if (TryNumber(text, out var a) && TryNumber(wanted, out var btxt))
+        if (TryNumber(text, out var textNumber) && TryNumber(wanted, out var wantedNumber))
         {
-            return a.CompareTo(btxt);
+            return textNumber.CompareTo(wantedNumber);
         }
 
         return string.Compare(text, wanted, StringComparison.OrdinalIgnoreCase);

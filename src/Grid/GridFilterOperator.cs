@@ -1,7 +1,7 @@
 namespace Pelremex.Component.Basic.Grid
 {
     /// <summary>
-    /// Comparison used by <see cref="GridColumnFilter"/> to match a cell value
+    /// Comparison used by <see cref="GridFilter"/> to match a cell value
     /// against the typed filter term.
     /// </summary>
     public enum GridFilterOperator
