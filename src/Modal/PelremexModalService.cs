@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Pelremex.Component.Basic.Modal;
 using Microsoft.AspNetCore.Components;
 
 namespace Pelremex.Component.Basic.Modal
