@@ -33,12 +33,7 @@ public class PelremexUploadFile : ComponentBase
       __builder.OpenElement(0, "div");
       // Captures the wrapper div for the embedded picker's CopyZone. Before the first render
       // completes the reference is still the default value.
-      __builder.AddElementReferenceCapture(1, __value =>
-      {
-        copyZone = __value;
-        return;
-      }
-      );
+      __builder.AddElementReferenceCapture(1, __value => copyZone = __value);
       __builder.OpenComponent<PelremexModal>(2);
       __builder.AddComponentParameter(3, "Status", Status);
       __builder.AddComponentParameter(4, "OnChangeStatus", EventCallback.Factory.Create<bool>(this, ChangeStatus));
