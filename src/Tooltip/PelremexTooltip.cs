@@ -47,8 +47,8 @@ namespace Pelremex.Component.Basic.Tooltip
             {
                 _module = await js.InvokeAsync<IJSObjectReference>("import", ModulePath);
                 // The user may have navigated away while the module was loading; DisposeAsync
-                // found no module then, so it is released here.
-                if (_disposed) { await _module.DisposeAsync(); return; }
+                // found no module then, so it runs again to release it.
+                if (_disposed) { await DisposeAsync(); return; }
 
                 // The script receives both elements and returns a handle that must be told to
                 // dispose before it is released.
